@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Data;
+using System.Data.SqlClient;
+using System.Windows;
+using System.Windows.Controls;
+using PomocneRad;
+
+namespace Pomocne
+{
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public class PomocneComboBox
+    {
+        public static void ZasilKontrolke(ref ComboBox Lista, SqlConnection myConn, String sSQL, String sValue = "Value", String sName = "Name")
+        {
+            try
+            {
+                if (Lista.Items.Count > 0)
+                    Lista.Items.Clear();
+
+                List<MyComboBoxList> zrodlo = null;
+
+                using (SqlCommand komenda = new SqlCommand(sSQL, myConn))
+                {
+                    using (System.Data.IDataReader reader = komenda.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            zrodlo = new List<MyComboBoxList>();
+                            zrodlo.Add(new MyComboBoxList()
+                            {
+                                ID = SqlDataHelper.GetInt(reader, sValue),
+                                Name = SqlDataHelper.GetString(reader, sName)
+                            });
+                            Lista.Items.Add(zrodlo);
+                        }
+                    }                    
+                }
+            }
+            catch
+            {
+            }
+            finally
+            {
+            }
+        }
+
+        public static List<MyComboBoxList> DajListeCombobox(String sConnString, string sql, String sValue = "Value", String sName = "Name")
+        {
+            List<MyComboBoxList> lista = new List<MyComboBoxList>();
+            
+            try
+            {
+                MyComboBoxList zrodlo = null;
+                
+                SqlConnection myConn = new SqlConnection(sConnString);
+                if (myConn.State != ConnectionState.Open)
+                    myConn.Open();
+                using (SqlCommand komenda = new SqlCommand(sql, myConn))
+                {
+                    using (System.Data.IDataReader reader = komenda.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            zrodlo = new MyComboBoxList()
+                            {
+                                ID = SqlDataHelper.GetInt(reader, sValue),
+                                Name = SqlDataHelper.GetString(reader, sName)
+                            };
+                            lista.Add(zrodlo);
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            finally
+            {
+            }
+            return lista;
+        }
+
+        public static void UstawWybrany(ref ComboBox Lista, int iValue)
+        {
+            List<MyComboBoxList> lista = new List<MyComboBoxList>();
+            foreach (MyComboBoxList boxItem in Lista.Items)
+            {
+                int ID = boxItem.ID;
+                string _Name = boxItem.Name;
+
+                lista.Add(new MyComboBoxList() { ID = ID, Name = _Name });
+            }
+
+            for (int i = 0; i < Lista.Items.Count; i++)
+            {
+                if (Convert.ToInt32(lista[i].ID) == iValue)
+                {
+                    Lista.SelectedIndex = i;
+                    break;
+                }
+            }
+
+        }
+        public static void DodajElement(ref ComboBox Lista, int iValue, String sName)
+        {
+            Lista.Items.Add(new MyComboBoxList() { ID = iValue, Name = sName });
+        }
+        public static void DodajElement(ref ComboBox Lista, string sValue, String sName)
+        {
+            try
+            {
+            }
+            catch
+            {
+            }
+        }
+    }
+
+    public class MyUserComboBoxList
+    {
+        public int ID { get; set; }
+        public string Login { get; set; }
+        public string Name { get; set; }
+    }
+}
