@@ -639,11 +639,8 @@ namespace DlaNexo_WPF
             {
                 foreach (string sId in Id_Userzy)
                 {
-                    if (!(Convert.ToInt32(sId) == (id_usera)))
-                    {
-                        sResult = string.Format("{0}{1}|", sResult, sId);
-                    }
-                    else //jeśli istnieje to nie dopisujemy, ale ustawiamy flagę 
+                    sResult = string.Format("{0}{1}|", sResult, sId);
+                    if (Convert.ToInt32(sId) == (id_usera)) //jeśli istnieje to nie dopisujemy ponownie, ale ustawiamy flagę 
                     {
                         Dodaj_User = true;
                     }

@@ -152,7 +152,7 @@ namespace Pomocne
             byte[] encodedDataAsBytes
                 = System.Convert.FromBase64String(encodedData);
             string returnValue =
-               System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
+               System.Text.Encoding.Unicode.GetString(encodedDataAsBytes);
             return returnValue;
         }
 

@@ -33,7 +33,7 @@ namespace Pomocne
                                 ID = SqlDataHelper.GetInt(reader, sValue),
                                 Name = SqlDataHelper.GetString(reader, sName)
                             });
-                            Lista.Items.Add(zrodlo);
+                            Lista.Items.Add(zrodlo[0]);
                         }
                     }                    
                 }
@@ -111,11 +111,18 @@ namespace Pomocne
         {
             try
             {
+                Lista.Items.Add(new ItemObject(sName, sValue));
             }
             catch
             {
             }
         }
+    }
+
+    public class MyComboBoxList
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
     }
 
     public class MyUserComboBoxList

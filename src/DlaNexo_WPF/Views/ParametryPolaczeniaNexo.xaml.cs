@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Data.SqlClient;
-using Telerik.Windows.Controls.Navigation;
 using System.IO.Packaging;
 using Telerik.Windows.Controls;
 

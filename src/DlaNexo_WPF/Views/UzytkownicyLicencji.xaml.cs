@@ -27,14 +27,13 @@ namespace DlaNexo_WPF.Views
         private string sSQLConn;
 
         /// <summary>
-        /// sWybrane is a list of IDs each followed by "|", e.g. "3|7|"; the Replace removes every
-        /// "|", so Loaded sees "37" and parses it as one ID.
+        /// sWybrane is a list of IDs each followed by "|", e.g. "3|7|"; Loaded turns it into "3,7".
         /// </summary>
         public UzytkownicyLicencji(string sSQLCon, string sWybrane, int iIleLic, string sModul)
         {
             InitializeComponent();
             sSQLConn = sSQLCon;
-            this.sWybrane = sWybrane.Replace("|", "");
+            this.sWybrane = sWybrane;
             iIleLicencji = iIleLic;
             UzytkownicyLicencji1.Header = string.Format("{0} {1}", UzytkownicyLicencji1.Header, sModul);
         }
