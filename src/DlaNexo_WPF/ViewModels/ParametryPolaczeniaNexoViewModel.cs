@@ -42,7 +42,7 @@ namespace DlaNexo_WPF.ViewModels
         /// </summary>
         public ParametryPolaczeniaNexoViewModel(string sConnString, string sUserLogin, ref RadComboBox radUzytkownicy) : this()
         {
-            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(Pomocne.Szyfrowanie.Deszyfrujv2(sConnString ?? ""));
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(Pomocne.Szyfrowanie.Deszyfrujv2(sConnString));
             Serwer = builder.DataSource;
             AutentykacjaSQL = !builder.IntegratedSecurity;
             UzytkownikSQL = builder.UserID;
