@@ -92,7 +92,8 @@ namespace Pomocne
                              ((currentDate.Day == 01) && (currentDate.Month == 11)) ||
                              ((currentDate.Day == 11) && (currentDate.Month == 11)) ||
                              ((currentDate.Day == 25) && (currentDate.Month == 12)) ||
-                             ((currentDate.Day == 26) && (currentDate.Month == 12))
+                             ((currentDate.Day == 26) && (currentDate.Month == 12)) ||
+                             CzyRuchomeSwieto(currentDate)
                         )
                         {
                             wolny = true;
@@ -101,6 +102,22 @@ namespace Pomocne
                     }
             }
             return wolny;
+        }
+
+        /// <summary>
+        /// Metoda sprawdza czy dana data jest ruchomym dniem wolnym od pracy wypadającym w dzień roboczy (Poniedziałek Wielkanocny, Boże Ciało)
+        /// </summary>
+        /// <param name="currentDate">Data, którą mamy sprawdzić</param>
+        private static bool CzyRuchomeSwieto(DateTime currentDate)
+        {
+            // Niedziela Wielkanocna wg algorytmu Meeusa/Jonesa/Butchera
+            int y = currentDate.Year;
+            int a = y % 19, b = y / 100, c = y % 100;
+            int h = (19 * a + b - b / 4 - (b - (b + 8) / 25 + 1) / 3 + 15) % 30;
+            int l = (32 + 2 * (b % 4) + 2 * (c / 4) - h - c % 4) % 7;
+            int m = (a + 11 * h + 22 * l) / 451;
+            DateTime wielkanoc = new DateTime(y, (h + l - 7 * m + 114) / 31, (h + l - 7 * m + 114) % 31 + 1);
+            return currentDate.Date == wielkanoc.AddDays(1) || currentDate.Date == wielkanoc.AddDays(60);
         }
         /// <summary>
         /// Metoda zwraca ilość dni roboczych pomiędzy daną datą początkową i końcową
@@ -122,7 +139,8 @@ namespace Pomocne
                       ((tmpD.Day == 01) && (tmpD.Month == 11)) ||
                       ((tmpD.Day == 11) && (tmpD.Month == 11)) ||
                       ((tmpD.Day == 25) && (tmpD.Month == 12)) ||
-                      ((tmpD.Day == 26) && (tmpD.Month == 12))))
+                      ((tmpD.Day == 26) && (tmpD.Month == 12)) ||
+                      CzyRuchomeSwieto(tmpD)))
                 {
                     iDni++;
                 }
@@ -253,6 +271,10 @@ namespace Pomocne
                 {
                     bZajety = false;
                 }
+            }
+            catch (UnauthorizedAccessException)
+            {
+                bZajety = false;
             }
             catch
             {
@@ -493,6 +515,7 @@ namespace Pomocne
             }
             catch
             {
+                throw;
             }
             finally
             {
@@ -530,6 +553,7 @@ namespace Pomocne
             }
             catch (Exception ex)
             {
+                throw;
             }
             finally
             {
@@ -565,6 +589,7 @@ namespace Pomocne
             }
             catch (Exception ex)
             {
+                throw;
             }
             finally
             {

@@ -54,21 +54,23 @@ namespace Pomocne
             {
                 MyComboBoxList zrodlo = null;
                 
-                SqlConnection myConn = new SqlConnection(sConnString);
-                if (myConn.State != ConnectionState.Open)
-                    myConn.Open();
-                using (SqlCommand komenda = new SqlCommand(sql, myConn))
+                using (SqlConnection myConn = new SqlConnection(sConnString))
                 {
-                    using (System.Data.IDataReader reader = komenda.ExecuteReader())
+                    if (myConn.State != ConnectionState.Open)
+                        myConn.Open();
+                    using (SqlCommand komenda = new SqlCommand(sql, myConn))
                     {
-                        while (reader.Read())
+                        using (System.Data.IDataReader reader = komenda.ExecuteReader())
                         {
-                            zrodlo = new MyComboBoxList()
+                            while (reader.Read())
                             {
-                                ID = SqlDataHelper.GetInt(reader, sValue),
-                                Name = SqlDataHelper.GetString(reader, sName)
-                            };
-                            lista.Add(zrodlo);
+                                zrodlo = new MyComboBoxList()
+                                {
+                                    ID = SqlDataHelper.GetInt(reader, sValue),
+                                    Name = SqlDataHelper.GetString(reader, sName)
+                                };
+                                lista.Add(zrodlo);
+                            }
                         }
                     }
                 }

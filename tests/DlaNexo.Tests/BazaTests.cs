@@ -59,6 +59,7 @@ namespace DlaNexo.Tests
                 Assert.Equal(-2, Pomocne.Pomocne.RunSQL(conn, "SELECT Ile FROM BrakTabeli", "Ile"));
                 Assert.Equal("", Pomocne.Pomocne.RunSQLRetString(conn, "SELECT Ile FROM BrakTabeli", "Ile"));
                 Assert.Throws<SqlException>(() => Pomocne.Pomocne.RunSQL(conn, "INSERT INTO BrakTabeli VALUES (1)", false));
+                Assert.Throws<SqlException>(() => Pomocne.Pomocne.Result("SELECT Ile FROM BrakTabeli", null, conn));
 
                 DataTable tabela = Pomocne.Pomocne.GetData(new SqlCommand("SELECT Nazwa, Cena FROM Towary ORDER BY Id", conn));
                 Assert.Equal(2, tabela.Rows.Count);
@@ -73,6 +74,8 @@ namespace DlaNexo.Tests
             DataTable wynik = Pomocne.Pomocne.Result("SELECT Nazwa FROM Towary WHERE Cena < @cena", new[] { new SqlParameter("@cena", 1.0) }, baza.Polaczenie);
             Assert.Equal("Nakrętka", wynik.Rows[0]["Nazwa"]);
             Assert.Equal(1, wynik.Rows.Count);
+            Assert.Throws<SqlException>(() => Pomocne.Pomocne.Result("SELECT Ile FROM BrakTabeli", null, baza.Polaczenie));
+            Assert.Throws<SqlException>(() => Pomocne.Pomocne.Result("BrakProcedury", null, baza.Polaczenie, true));
         }
 
         [Fact]
@@ -81,6 +84,9 @@ namespace DlaNexo.Tests
             List<MyComboBoxList> lista = PomocneComboBox.DajListeCombobox(baza.Polaczenie, "SELECT Osoba_Id AS Value, Nazwa AS Name FROM ModelDanychContainer.Uzytkownicy ORDER BY Osoba_Id");
             Assert.Equal(new[] { 5, 6 }, lista.ConvertAll(x => x.ID));
             Assert.Equal(new[] { "Jan Kowalski", "Anna Nowak" }, lista.ConvertAll(x => x.Name));
+            // kolejne wywołanie dostaje jedyne połączenie z puli, gdy poprzednie je oddało
+            Assert.Equal(2, PomocneComboBox.DajListeCombobox(baza.Polaczenie + ";Max Pool Size=1;Connect Timeout=2", "SELECT Osoba_Id AS Value, Nazwa AS Name FROM ModelDanychContainer.Uzytkownicy").Count);
+            Assert.Equal(2, PomocneComboBox.DajListeCombobox(baza.Polaczenie + ";Max Pool Size=1;Connect Timeout=2", "SELECT Osoba_Id AS Value, Nazwa AS Name FROM ModelDanychContainer.Uzytkownicy").Count);
         }
 
         [Fact]

@@ -36,6 +36,10 @@ namespace DlaNexo.Tests
             po.TestujUzytkownika.Execute(null);
             Assert.Equal("✘", po.StatusPodmiotu);
 
+            po.Serwer = "127.0.0.1,1";
+            po.OdswiezPodmioty.Execute(null);
+            Assert.Equal("✘", po.StatusSerwera);
+
             po.AutentykacjaSQL = false;
             Assert.False(po.PolaSQLAktywne);
             SqlConnectionStringBuilder zintegrowane = new SqlConnectionStringBuilder(Szyfrowanie.Deszyfrujv2(po.get_Connection));

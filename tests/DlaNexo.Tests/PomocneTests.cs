@@ -32,6 +32,9 @@ namespace DlaNexo.Tests
             Assert.Equal(sroda, Pomocne.Pomocne.DodajDniRoboczych(piatek, 2));
             Assert.Equal(piatek, Pomocne.Pomocne.OdejmijDniRoboczych(sroda, 2));
             Assert.Equal(3, Pomocne.Pomocne.IleDniRoboczych(piatek, sroda));
+            // Wielkanoc 31.03.2024, Boże Ciało czwartek 30.05.2024
+            Assert.Equal(new DateTime(2024, 4, 2), Pomocne.Pomocne.DodajDniRoboczych(new DateTime(2024, 3, 29), 1));
+            Assert.Equal(4, Pomocne.Pomocne.IleDniRoboczych(new DateTime(2024, 5, 27), new DateTime(2024, 5, 31)));
             Assert.Equal("Listopad", Pomocne.Pomocne.NazwaMiesiaca(11));
             Assert.Equal("Brak takiego miesiąca", Pomocne.Pomocne.NazwaMiesiaca(13));
         }

@@ -134,11 +134,18 @@ namespace DlaNexo_WPF.ViewModels
         public void LoadUsers(ref RadComboBox radUzytkownicy)
         {
             List<Pomocne.MyUserComboBoxList> lista = new List<Pomocne.MyUserComboBoxList>();
-            DataTable tabela = Pomocne.Pomocne.Result("SELECT Osoba_Id, Login, Nazwa FROM ModelDanychContainer.Uzytkownicy", null, Polaczenie(Podmiot));
-            using (DataTableReader reader = tabela.CreateDataReader())
+            try
             {
-                while (reader.Read())
-                    lista.Add(new Pomocne.MyUserComboBoxList { ID = SqlDataHelper.GetInt(reader, "Osoba_Id"), Login = SqlDataHelper.GetString(reader, "Login"), Name = SqlDataHelper.GetString(reader, "Nazwa") });
+                DataTable tabela = Pomocne.Pomocne.Result("SELECT Osoba_Id, Login, Nazwa FROM ModelDanychContainer.Uzytkownicy", null, Polaczenie(Podmiot));
+                using (DataTableReader reader = tabela.CreateDataReader())
+                {
+                    while (reader.Read())
+                        lista.Add(new Pomocne.MyUserComboBoxList { ID = SqlDataHelper.GetInt(reader, "Osoba_Id"), Login = SqlDataHelper.GetString(reader, "Login"), Name = SqlDataHelper.GetString(reader, "Nazwa") });
+                }
+            }
+            catch (Exception ex)
+            {
+                UstawWynikPodmiotu(false, ex.Message);
             }
             radUzytkownicy.DisplayMemberPath = "Name";
             radUzytkownicy.ItemsSource = lista;
@@ -199,8 +206,15 @@ namespace DlaNexo_WPF.ViewModels
         private void WczytajPodmioty()
         {
             Podmioty.Clear();
-            foreach (DataRow row in Pomocne.Pomocne.Result("SELECT name FROM sys.databases WHERE database_id > 4 ORDER BY name", null, Polaczenie("")).Rows)
-                Podmioty.Add(Convert.ToString(row["name"]));
+            try
+            {
+                foreach (DataRow row in Pomocne.Pomocne.Result("SELECT name FROM sys.databases WHERE database_id > 4 ORDER BY name", null, Polaczenie("")).Rows)
+                    Podmioty.Add(Convert.ToString(row["name"]));
+            }
+            catch (Exception ex)
+            {
+                UstawWynikSerwera(false, ex.Message);
+            }
         }
 
         private void TestSerwera()
