@@ -46,16 +46,20 @@ namespace DlaNexo_WPF
 
                         try
                         {
+                            // xcopy nie przyjmuje ścieżki ze spacjami w /exclude: plik listy podany względem katalogu roboczego
                             ProcessStartInfo info = new ProcessStartInfo(@"xcopy.exe", "\"" + sPath + "\" \"" + sAktualnaSciezka + "\" "
-                                + @"/e /y /exclude:" + destFile)
+                                + @"/e /y /exclude:" + Path.GetFileName(destFile))
                             {
-                                UseShellExecute = false
+                                UseShellExecute = false,
+                                WorkingDirectory = Path.GetTempPath()
                             };
 
                             using (Process process = Process.Start(info))
                             {
                                 // wait that process exits
                                 process.WaitForExit();
+                                if (process.ExitCode != 0)
+                                    throw new Exception(string.Format("xcopy zakończył pracę z kodem {0}", process.ExitCode));
                             }
 
                             //skopiowanie biblioteki InsERT.Moria.Security.Core w wersji x86
@@ -65,9 +69,13 @@ namespace DlaNexo_WPF
                         {
                             RadWindow.Alert(new DialogParameters
                             {
-                                Content = string.Format("Nie można dostosować, ponieważ: \n\n" + ex.Message),
+                                Content = string.Format("Nie można dostosować, ponieważ: \n\n{0}", ex.Message),
                                 Header = "Błąd"
                             });
+                        }
+                        finally
+                        {
+                            File.Delete(destFile);
                         }
                     }
                     else
@@ -80,8 +88,13 @@ namespace DlaNexo_WPF
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                RadWindow.Alert(new DialogParameters
+                {
+                    Content = string.Format("Nie można skopiować bibliotek, ponieważ: \n\n{0}", ex.Message),
+                    Header = "Błąd"
+                });
             }
         }
 
