@@ -85,8 +85,9 @@ namespace DlaNexo.Tests
             Assert.Equal(new[] { 5, 6 }, lista.ConvertAll(x => x.ID));
             Assert.Equal(new[] { "Jan Kowalski", "Anna Nowak" }, lista.ConvertAll(x => x.Name));
             // kolejne wywołanie dostaje jedyne połączenie z puli, gdy poprzednie je oddało
-            Assert.Equal(2, PomocneComboBox.DajListeCombobox(baza.Polaczenie + ";Max Pool Size=1;Connect Timeout=2", "SELECT Osoba_Id AS Value, Nazwa AS Name FROM ModelDanychContainer.Uzytkownicy").Count);
-            Assert.Equal(2, PomocneComboBox.DajListeCombobox(baza.Polaczenie + ";Max Pool Size=1;Connect Timeout=2", "SELECT Osoba_Id AS Value, Nazwa AS Name FROM ModelDanychContainer.Uzytkownicy").Count);
+            string jednoPolaczenie = baza.Polaczenie + ";Max Pool Size=1;Connect Timeout=2";
+            for (int i = 0; i < 2; i++)
+                Assert.Equal(2, PomocneComboBox.DajListeCombobox(jednoPolaczenie, "SELECT Osoba_Id AS Value, Nazwa AS Name FROM ModelDanychContainer.Uzytkownicy").Count);
         }
 
         [Fact]
