@@ -29,7 +29,7 @@ namespace Pomocne
                 if (sqlConnection.State == System.Data.ConnectionState.Open)
                     sqlConnection.Close();
             }
-            catch (SqlException ex)
+            catch (SqlException)
             {
 
             }
@@ -59,7 +59,7 @@ namespace Pomocne
                     sqlConnection.Close();
                 }
             }
-            catch (SqlException ex)
+            catch (SqlException)
             {
 
             }
@@ -87,7 +87,7 @@ namespace Pomocne
                 if (sqlConnection.State == System.Data.ConnectionState.Open)
                     sqlConnection.Close();
             }
-            catch (SqlException ex)
+            catch (SqlException)
             {
 
             }
@@ -116,7 +116,7 @@ namespace Pomocne
                     }
                 }
             }
-            catch (SqlException ex)
+            catch (SqlException)
             {
 
             }
@@ -132,23 +132,20 @@ namespace Pomocne
                 {
                     sqlConnection.Open();
 
-                    using (SqlCommand sqlCommand = new SqlCommand())
+                    string sql = String.Format("SELECT Login FROM ModelDanychContainer.Uzytkownicy WHERE Osoba_Id={0}", idUser);
+                    using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
                     {
-                        string sql = String.Format("SELECT Login FROM ModelDanychContainer.Uzytkownicy WHERE Osoba_Id={0}", idUser);
-                        using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
+                        using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
                         {
-                            using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
+                            while (sqlReader.Read())
                             {
-                                while (sqlReader.Read())
-                                {
-                                    sLogin = sqlReader["Login"].ToString();
-                                }
+                                sLogin = sqlReader["Login"].ToString();
                             }
                         }
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             return sLogin;
@@ -163,24 +160,21 @@ namespace Pomocne
                 {
                     sqlConnection.Open();
 
-                    using (SqlCommand sqlCommand = new SqlCommand())
+                    string sql = "SELECT Login FROM ModelDanychContainer.Uzytkownicy WHERE Nazwa=@nazwa";
+                    using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
                     {
-                        string sql = "SELECT Login FROM ModelDanychContainer.Uzytkownicy WHERE Nazwa=@nazwa";
-                        using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
+                        sqlComm.Parameters.AddWithValue("@nazwa", sUser ?? String.Empty);
+                        using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
                         {
-                            sqlComm.Parameters.AddWithValue("@nazwa", sUser ?? String.Empty);
-                            using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
+                            while (sqlReader.Read())
                             {
-                                while (sqlReader.Read())
-                                {
-                                    sLogin = sqlReader["Login"].ToString();
-                                }
+                                sLogin = sqlReader["Login"].ToString();
                             }
                         }
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             return sLogin;
@@ -195,23 +189,20 @@ namespace Pomocne
                 {
                     sqlConnection.Open();
 
-                    using (SqlCommand sqlCommand = new SqlCommand())
+                    string sql = String.Format("SELECT Login FROM ModelDanychContainer.Uzytkownicy WHERE id='{0}'", sGUID.ToString());
+                    using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
                     {
-                        string sql = String.Format("SELECT Login FROM ModelDanychContainer.Uzytkownicy WHERE id='{0}'", sGUID.ToString());
-                        using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
+                        using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
                         {
-                            using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
+                            while (sqlReader.Read())
                             {
-                                while (sqlReader.Read())
-                                {
-                                    sLogin = sqlReader["Login"].ToString();
-                                }
+                                sLogin = sqlReader["Login"].ToString();
                             }
                         }
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             return sLogin;
@@ -227,23 +218,20 @@ namespace Pomocne
                 {
                     sqlConnection.Open();
 
-                    using (SqlCommand sqlCommand = new SqlCommand())
+                    string sql = String.Format("SELECT DeploymentName FROM [{0}].[InsLauncher].[InstalledProducts]", sPodmiot.Replace("]", "]]"));
+                    using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
                     {
-                        string sql = String.Format("SELECT DeploymentName FROM [{0}].[InsLauncher].[InstalledProducts]", sPodmiot.Replace("]", "]]"));
-                        using (SqlCommand sqlComm = new SqlCommand(sql, sqlConnection))
+                        using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
                         {
-                            using (SqlDataReader sqlReader = sqlComm.ExecuteReader())
+                            while (sqlReader.Read())
                             {
-                                while (sqlReader.Read())
-                                {
-                                    sDeploymentName = sqlReader["DeploymentName"].ToString();
-                                }
+                                sDeploymentName = sqlReader["DeploymentName"].ToString();
                             }
                         }
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             return sDeploymentName;

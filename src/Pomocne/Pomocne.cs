@@ -545,13 +545,12 @@ namespace Pomocne
 
                         using (var reader = command.ExecuteReader())
                         {
-                            string tmp = command.CommandText;
                             resultTable.Load(reader);
                         }
                     }
                 }
             }
-            catch (Exception ex)
+            catch
             {
                 throw;
             }
@@ -587,7 +586,7 @@ namespace Pomocne
                     }
                 }
             }
-            catch (Exception ex)
+            catch
             {
                 throw;
             }
@@ -626,7 +625,7 @@ namespace Pomocne
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
             }
             finally
@@ -658,7 +657,7 @@ namespace Pomocne
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
             }
             finally

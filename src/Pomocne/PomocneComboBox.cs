@@ -19,21 +19,17 @@ namespace Pomocne
                 if (Lista.Items.Count > 0)
                     Lista.Items.Clear();
 
-                List<MyComboBoxList> zrodlo = null;
-
                 using (SqlCommand komenda = new SqlCommand(sSQL, myConn))
                 {
                     using (System.Data.IDataReader reader = komenda.ExecuteReader())
                     {
                         while (reader.Read())
                         {
-                            zrodlo = new List<MyComboBoxList>();
-                            zrodlo.Add(new MyComboBoxList()
+                            Lista.Items.Add(new MyComboBoxList()
                             {
                                 ID = SqlDataHelper.GetInt(reader, sValue),
                                 Name = SqlDataHelper.GetString(reader, sName)
                             });
-                            Lista.Items.Add(zrodlo[0]);
                         }
                     }                    
                 }
@@ -52,8 +48,6 @@ namespace Pomocne
             
             try
             {
-                MyComboBoxList zrodlo = null;
-                
                 using (SqlConnection myConn = new SqlConnection(sConnString))
                 {
                     if (myConn.State != ConnectionState.Open)
@@ -64,12 +58,11 @@ namespace Pomocne
                         {
                             while (reader.Read())
                             {
-                                zrodlo = new MyComboBoxList()
+                                lista.Add(new MyComboBoxList()
                                 {
                                     ID = SqlDataHelper.GetInt(reader, sValue),
                                     Name = SqlDataHelper.GetString(reader, sName)
-                                };
-                                lista.Add(zrodlo);
+                                });
                             }
                         }
                     }
@@ -89,15 +82,12 @@ namespace Pomocne
             List<MyComboBoxList> lista = new List<MyComboBoxList>();
             foreach (MyComboBoxList boxItem in Lista.Items)
             {
-                int ID = boxItem.ID;
-                string _Name = boxItem.Name;
-
-                lista.Add(new MyComboBoxList() { ID = ID, Name = _Name });
+                lista.Add(new MyComboBoxList() { ID = boxItem.ID, Name = boxItem.Name });
             }
 
             for (int i = 0; i < Lista.Items.Count; i++)
             {
-                if (Convert.ToInt32(lista[i].ID) == iValue)
+                if (lista[i].ID == iValue)
                 {
                     Lista.SelectedIndex = i;
                     break;
