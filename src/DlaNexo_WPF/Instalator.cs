@@ -19,7 +19,7 @@ namespace DlaNexo_WPF
         {
             bool Result = true;
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            String myStat, line;
+            String line;
             String[] sep = { "GO--" };
 
             using (System.IO.StreamReader SR = new System.IO.StreamReader(binData))
@@ -29,11 +29,10 @@ namespace DlaNexo_WPF
                     sb.AppendLine(Pomocne.Szyfrowanie.Deszyfrujv2(line));
                 }
             }
-            string[] SPLITTER = sb.ToString().Split(sep, StringSplitOptions.None);
-            foreach (string s in SPLITTER)
+            string[] polecenia = sb.ToString().Split(sep, StringSplitOptions.None);
+            foreach (string s in polecenia)
             {
-                myStat = s.ToString();
-                SqlCommand myCmd = new SqlCommand(myStat, myConn);
+                SqlCommand myCmd = new SqlCommand(s, myConn);
                 try
                 {
                     myCmd.ExecuteNonQuery();
@@ -69,16 +68,14 @@ namespace DlaNexo_WPF
             }
 
             bool Result = true;
-            String myStat;
             String[] sep = { "GO--" };
 
-            string[] SPLITTER = skrypt.Split(sep, StringSplitOptions.None);
-            foreach (string s in SPLITTER)
+            string[] polecenia = skrypt.Split(sep, StringSplitOptions.None);
+            foreach (string s in polecenia)
             {
                 if (s != "")
                 {
-                    myStat = s.ToString();
-                    SqlCommand myCmd = new SqlCommand(myStat, myConn);
+                    SqlCommand myCmd = new SqlCommand(s, myConn);
                     try
                     {
                         myCmd.ExecuteNonQuery();
