@@ -90,19 +90,8 @@ public delegate void DajIloscStanowiskCompletedEventHandler(object sender, DajIl
 [System.ComponentModel.DesignerCategoryAttribute("code")]
 public partial class DajLicencjeDlaCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
     
-    private object[] results;
-    
-    internal DajLicencjeDlaCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+    internal DajLicencjeDlaCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : 
             base(exception, cancelled, userState) {
-        this.results = results;
-    }
-    
-    /// <remarks/>
-    public string Result {
-        get {
-            this.RaiseExceptionIfNecessary();
-            return ((string)(this.results[0]));
-        }
     }
 }
 
@@ -112,19 +101,8 @@ public partial class DajLicencjeDlaCompletedEventArgs : System.ComponentModel.As
 [System.ComponentModel.DesignerCategoryAttribute("code")]
 public partial class DajLicencjeDla4CompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
     
-    private object[] results;
-    
-    internal DajLicencjeDla4CompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+    internal DajLicencjeDla4CompletedEventArgs(System.Exception exception, bool cancelled, object userState) : 
             base(exception, cancelled, userState) {
-        this.results = results;
-    }
-    
-    /// <remarks/>
-    public string Result {
-        get {
-            this.RaiseExceptionIfNecessary();
-            return ((string)(this.results[0]));
-        }
     }
 }
 
@@ -134,19 +112,8 @@ public partial class DajLicencjeDla4CompletedEventArgs : System.ComponentModel.A
 [System.ComponentModel.DesignerCategoryAttribute("code")]
 public partial class DajIloscStanowiskCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
     
-    private object[] results;
-    
-    internal DajIloscStanowiskCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+    internal DajIloscStanowiskCompletedEventArgs(System.Exception exception, bool cancelled, object userState) : 
             base(exception, cancelled, userState) {
-        this.results = results;
-    }
-    
-    /// <remarks/>
-    public int Result {
-        get {
-            this.RaiseExceptionIfNecessary();
-            return ((int)(this.results[0]));
-        }
     }
 }
 }
